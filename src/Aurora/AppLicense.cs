@@ -133,6 +133,7 @@ namespace Aurora
         }
 
         public static void GotoApp (string appid) {
+            AuroraApp.OpenWebBrowser("market://details?id=" + appid);
         }
 
         public static void GotoFullVersion () {

@@ -107,8 +107,9 @@ namespace Aurora
             graphics = new GraphicsDeviceManager(this);
             graphics.IsFullScreen = false;
             Content.RootDirectory = "Content";
-            // 33333 ticks is about 1/30 s, but it has no effect while IsFixedTimeStep is false.
-            TargetElapsedTime = TimeSpan.FromTicks(33333);
+            // 333333 ticks is about 1/30 s; it paces the frames once SetFrameLimiter turns the fixed
+            // time step on.
+            TargetElapsedTime = TimeSpan.FromTicks(333333);
             IsFixedTimeStep = false;
 
             graphics.SupportedOrientations = DisplayOrientation.LandscapeRight;
@@ -241,7 +242,7 @@ namespace Aurora
             Game.Activity.StartActivity(geturl);
         }
 
-        protected override void OnExiting(Object sender, EventArgs args)
+        protected override void OnExiting(Object sender, ExitingEventArgs args)
         {
             base.OnExiting(sender, args);
         }
@@ -266,6 +267,7 @@ namespace Aurora
 
             InputSimplifier.BackClicked += new EventHandler(InputSimplifier_BackClicked);
             InputSimplifier.GPButtonClicked += new EventHandler<GPClickEventArgs>(InputSimplifier_GPButtonClicked);
+            SetFrameLimiter(30);
 
 
             base.Initialize();

@@ -134,7 +134,7 @@ namespace ParticleSystem
             if ( mTempDirection.LengthSquared() != 0 ) 
             { 
                 // Normalizing a zero vector gives NaN components, so zero length is skipped.
-                Vector3.Normalize(ref mTempDirection, ref mTempDirection);
+                Vector3.Normalize(ref mTempDirection, out mTempDirection);
             }
             Vector3.Multiply(ref mTempDirection, mPixelCorrection, out mTempDirection);
             Vector3.Add(ref mLastPosition, ref mTempDirection, out mLastPosition);
