@@ -3,7 +3,6 @@ using System.Text.RegularExpressions;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Input.Touch;
 using ParticleSystem;
 using Xunit;
 
@@ -21,7 +20,7 @@ namespace Aurora.Tests
         [Fact]
         public void ColourButtonsSetTheSpawnColourAndLengthButtonsTheLifetime()
         {
-            using (TestGame game = new TestGame())
+            TestGame.Play(game =>
             {
                 ParticleSimulator simulator = AuroraApp.DefaultParticleSimulator;
                 foreach (string name in new string[] { "mMenuButtonGreen", "mMenuButtonBlue", "mMenuButtonRed" })
@@ -37,13 +36,13 @@ namespace Aurora.Tests
                 Assert.Equal(3.0f, simulator.mParticleLifeTime);
                 game.Tap(Button(game.Menu, "mMenuButtonLarge"));
                 Assert.Equal(8.0f, simulator.mParticleLifeTime);
-            }
+            });
         }
 
         [Fact]
         public void TheGlowButtonTogglesAdditiveDrawing()
         {
-            using (TestGame game = new TestGame())
+            TestGame.Play(game =>
             {
                 ParticleSimulator simulator = AuroraApp.DefaultParticleSimulator;
                 GraphicsDevice device = game.App.GraphicsDevice;
@@ -58,13 +57,13 @@ namespace Aurora.Tests
                 Assert.Equal(0, simulator.GlowState);
                 simulator.Draw(600, 1);
                 Assert.Same(BlendState.NonPremultiplied, device.BlendState);
-            }
+            });
         }
 
         [Fact]
         public void ResetClearsTheParticlesAndTheRecordedStrokes()
         {
-            using (TestGame game = new TestGame())
+            TestGame.Play(game =>
             {
                 game.Tap(400, 240);
                 game.Drag(200, 240, 600, 240);
@@ -74,13 +73,13 @@ namespace Aurora.Tests
                 game.Tap(Button(game.Menu, "mMenuButtonReset"));
                 Assert.Equal(0, AuroraApp.DefaultParticleSimulator.ParticleManager.ActiveCount);
                 Assert.Equal(0, AuroraApp.InputTracker.InputManager.ActiveCount);
-            }
+            });
         }
 
         [Fact]
         public void TheTopLeftButtonHidesTheMenuAndBackShowsIt()
         {
-            using (TestGame game = new TestGame())
+            TestGame.Play(game =>
             {
                 game.Tap(Button(game.Menu, "mMenuButtonFullScreen"));
                 Assert.False(game.Menu.Active);
@@ -89,13 +88,13 @@ namespace Aurora.Tests
                 game.Key(Keys.Back);
                 Assert.True(game.Menu.Active);
                 Assert.False(game.Menu.MessageBox.Active);
-            }
+            });
         }
 
         [Fact]
         public void HoldingAColourButtonOffersTheShopInTheLiteVersion()
         {
-            using (TestGame game = new TestGame())
+            TestGame.Play(game =>
             {
                 MessageBox2D box = game.Menu.MessageBox;
                 Vector3 green = TestGame.Field<ColorButton2D>(game.Menu, "mMenuButtonGreen").Position;
@@ -116,13 +115,13 @@ namespace Aurora.Tests
                 Assert.False(box.Active);
                 Assert.Single(Regex.Matches(game.Output, "StartActivity"));
                 Assert.False(game.Menu.ColorSelectScreen.Active);
-            }
+            });
         }
 
         [Fact]
         public void TheColourPickerSetsTheHeldButtonsColourAndTheSpawnColour()
         {
-            using (TestGame game = new TestGame())
+            TestGame.Play(game =>
             {
                 ColorButton2D red = TestGame.Field<ColorButton2D>(game.Menu, "mMenuButtonRed");
                 ColorSelectScreen picker = game.Menu.ColorSelectScreen;
@@ -139,13 +138,13 @@ namespace Aurora.Tests
                 Assert.False(picker.Active);
                 Assert.Equal(swatch.Color.PackedValue & 0xFFFFFF, red.Color.PackedValue & 0xFFFFFF);
                 Assert.Equal(red.Color, AuroraApp.DefaultParticleSimulator.mSpawnColor);
-            }
+            });
         }
 
         [Fact]
         public void TheAdvancedMenuOpensItsBuyButtonOpensTheStoreAndOkOrBackCloseIt()
         {
-            using (TestGame game = new TestGame())
+            TestGame.Play(game =>
             {
                 AdvancedMenu advanced = game.Menu.AdvancedMenu;
                 MenuButton2D open = Button(game.Menu, "mMenuButtonAdvancedMenu");
@@ -165,13 +164,13 @@ namespace Aurora.Tests
                 Assert.False(advanced.Active);
                 Assert.True(game.Menu.Active);
                 Assert.False(game.Menu.MessageBox.Active);
-            }
+            });
         }
 
         [Fact]
         public void InfoShowsTheVersionAndItsStoreButtonsOpenTheirLinks()
         {
-            using (TestGame game = new TestGame())
+            TestGame.Play(game =>
             {
                 AdvancedMenu advanced = game.Menu.AdvancedMenu;
                 game.Tap(Button(game.Menu, "mMenuButtonAdvancedMenu"));
@@ -189,13 +188,13 @@ namespace Aurora.Tests
                 game.Tap(info.OK);
                 Assert.False(info.Active);
                 Assert.True(advanced.Active);
-            }
+            });
         }
 
         [Fact]
         public void BackOnTheMenuAsksToExitOkExitsAndCancelStays()
         {
-            using (TestGame game = new TestGame())
+            TestGame.Play(game =>
             {
                 MessageBox2D box = game.Menu.MessageBox;
                 game.Key(Keys.Back);
@@ -210,13 +209,13 @@ namespace Aurora.Tests
                 game.Key(Keys.Back);
                 game.Tap(box.OK);
                 Assert.True(game.Menu.RequestExit);
-            }
+            });
         }
 
         [Fact]
         public void GamepadASpawnsATestLineAcrossTheScreen()
         {
-            using (TestGame game = new TestGame())
+            TestGame.Play(game =>
             {
                 var clicked = (System.EventHandler<GPClickEventArgs>)typeof(InputSimplifier).GetField("GPButtonClicked",
                     System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
@@ -227,7 +226,7 @@ namespace Aurora.Tests
                 Assert.All(line, p => Assert.Equal(line[0].mPosition.Y, p.mPosition.Y));
                 Assert.Contains(line, p => p.mPosition.X == 1);
                 Assert.Contains(line, p => p.mPosition.X < 0.001f);
-            }
+            });
         }
     }
 }

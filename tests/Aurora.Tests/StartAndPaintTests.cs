@@ -11,15 +11,16 @@ namespace Aurora.Tests
         [Fact]
         public void TheLauncherOpensTheWindowWithTheMenuUnderTheHelpOverlay()
         {
-            using (TestGame game = new TestGame(false))
+            TestGame.Play(game =>
             {
+                AuroraApp earlier = AuroraApp.Instance;
                 Thread closer = new Thread(() =>
                 {
-                    while (!(InputSimplifier.ActiveScreen is Menu))
+                    while (AuroraApp.Instance == earlier)
                     {
                         Thread.Sleep(10);
                     }
-                    Thread.Sleep(300);
+                    Thread.Sleep(500);
                     AuroraApp.Instance.Exit();
                 });
                 closer.Start();
@@ -34,13 +35,13 @@ namespace Aurora.Tests
                 Assert.True(app.IsFixedTimeStep);
                 Assert.True(TestGame.Field<Menu>(app, "mMenu").Active);
                 Assert.True(TestGame.Field<bool>(app, "mHelpActive"));
-            }
+            }, false);
         }
 
         [Fact]
         public void ATapClosesTheHelpAndOnlyThenADragPaintsAlongItsPath()
         {
-            using (TestGame game = new TestGame())
+            TestGame.Play(game =>
             {
                 ParticleSimulator simulator = AuroraApp.DefaultParticleSimulator;
                 game.Drag(200, 240, 600, 240);
@@ -63,13 +64,13 @@ namespace Aurora.Tests
                 Assert.Equal(simulator.mSpawnColor, strokes[0].mColor);
                 Assert.Equal(3.0f, strokes[0].mLifeTime);
                 Assert.Equal(0.3f, strokes[0].mStart.X, 3);
-            }
+            });
         }
 
         [Fact]
         public void AParticleDriftsFadesAndIsFreedAfterItsLifetime()
         {
-            using (TestGame game = new TestGame())
+            TestGame.Play(game =>
             {
                 ParticleSimulator simulator = AuroraApp.DefaultParticleSimulator;
                 simulator.mParticleLifeTime = 1.0f;
@@ -91,13 +92,13 @@ namespace Aurora.Tests
                 simulator.Draw(600, 2);
                 Assert.False(particle.Active);
                 Assert.Equal(0, simulator.ParticleManager.ActiveCount);
-            }
+            });
         }
 
         [Fact]
         public void EachDrawAdvancesAtMostItsBudgetTakingParticlesInTurn()
         {
-            using (TestGame game = new TestGame())
+            TestGame.Play(game =>
             {
                 ParticleSimulator simulator = AuroraApp.DefaultParticleSimulator;
                 for (int i = 0; i < 3; i++)
@@ -110,13 +111,13 @@ namespace Aurora.Tests
                 Assert.Equal(2, particles.FindAll(p => p.mAge > 0).Count);
                 simulator.Draw(2, 1);
                 Assert.Equal(3, particles.FindAll(p => p.mAge > 0).Count);
-            }
+            });
         }
 
         [Fact]
         public void TheFlowFieldEndsAtTheScreenAndRetiresParticlesBeyondIt()
         {
-            using (TestGame game = new TestGame())
+            TestGame.Play(game =>
             {
                 ParticleSimulator simulator = AuroraApp.DefaultParticleSimulator;
                 Vector3 flow;
@@ -128,7 +129,7 @@ namespace Aurora.Tests
                 simulator.AddPosDirParticle(new Vector3(1.2f, 0.5f, 0), Vector3.Zero);
                 simulator.Draw(600, 1);
                 Assert.Equal(0, simulator.ParticleManager.ActiveCount);
-            }
+            });
         }
     }
 }

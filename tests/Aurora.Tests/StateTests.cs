@@ -17,7 +17,7 @@ namespace Aurora.Tests
         [Fact]
         public void SaveImageInNormalQualityWritesAScreenSizedPng()
         {
-            using (TestGame game = new TestGame())
+            TestGame.Play(game =>
             {
                 AdvancedMenu advanced = game.Menu.AdvancedMenu;
                 game.Tap(TestGame.Field<MenuButton2D>(game.Menu, "mMenuButtonAdvancedMenu"));
@@ -28,8 +28,7 @@ namespace Aurora.Tests
                 string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyPictures,
                     Environment.SpecialFolderOption.DoNotVerify), "Saved Images");
                 DateTime before = DateTime.Now.AddSeconds(-1);
-                AuroraApp.DefaultParticleSimulator.AddPosDirParticle(new Vector3(0.5f, 0.5f, 0), Vector3.Zero);
-                AuroraApp.DefaultParticleSimulator.Draw(600, 30);
+                AuroraApp.DefaultParticleSimulator.AddPosDirParticle(new Vector3(0.5f, 0.5f, 0), new Vector3(0.3f, 0, 0));
                 game.Tap(TestGame.Field<MenuButton2D>(save, "mMenuButtonMediumQuality"));
                 Assert.Equal("Image Saved To", save.MessageBox.Text);
                 Assert.Equal("Gallery/Saved Images", save.MessageBox.Text2);
@@ -48,14 +47,14 @@ namespace Aurora.Tests
                 Assert.False(save.MessageBox.Active);
                 game.Tap(save.OK);
                 Assert.False(save.Active);
-            }
+            });
         }
 
         [Fact]
         public void LosingFocusWritesTheStateFileThatTheNextStartReads()
         {
             IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForDomain();
-            using (TestGame game = new TestGame())
+            TestGame.Play(game =>
             {
                 AuroraApp.DefaultParticleSimulator.AddPosDirParticle(new Vector3(0.5f, 0.5f, 0), Vector3.Zero);
                 object platform = TestGame.Field<object>(game.App, "Platform");
@@ -66,30 +65,30 @@ namespace Aurora.Tests
                     Assert.NotEmpty(AuroraApp.ReadString(state));
                     Assert.Equal(1, AuroraApp.ReadInt32(state));
                 }
-            }
+            });
 
-            using (TestGame game = new TestGame())
+            TestGame.Play(game =>
             {
                 Assert.False(game.Menu.MessageBox.Active);
-            }
+            });
 
             // a negative string length
             using (Stream state = store.OpenFile("aurora_state", FileMode.Create))
             {
                 state.Write(new byte[] { 255, 255, 255, 255 }, 0, 4);
             }
-            using (TestGame game = new TestGame())
+            TestGame.Play(game =>
             {
                 Assert.True(game.Menu.MessageBox.Active);
                 Assert.Equal("Couldn't Resume", game.Menu.MessageBox.Text);
-            }
+            });
             store.DeleteFile("aurora_state");
         }
 
         [Fact]
         public void MenuSettingsAndRecordedStrokesSurviveSaveAndLoad()
         {
-            using (TestGame game = new TestGame())
+            TestGame.Play(game =>
             {
                 Menu menu = game.Menu;
                 ParticleSimulator simulator = AuroraApp.DefaultParticleSimulator;
@@ -115,7 +114,7 @@ namespace Aurora.Tests
                 InputEvent stroke = Assert.Single(tracker.InputManager.ActiveList);
                 Assert.Equal(new Vector3(0.3f, 0.4f, 0), stroke.mEnd);
                 Assert.Equal(blue, stroke.mColor);
-            }
+            });
         }
 
         [Fact]
@@ -131,9 +130,8 @@ namespace Aurora.Tests
                 AppLicense.DetermineIsTrial();
                 AppLicense.SendInfo();
 
-                var accepted = listener.AcceptTcpClientAsync();
-                Assert.True(accepted.Wait(10000));
-                using (TcpClient client = accepted.Result)
+                Assert.True(listener.Server.Poll(10000000, SelectMode.SelectRead));
+                using (TcpClient client = listener.AcceptTcpClient())
                 {
                     string request = new StreamReader(client.GetStream()).ReadLine();
                     Assert.StartsWith("GET http://www.stats-host.example/appstats/devices_chk.php?di="

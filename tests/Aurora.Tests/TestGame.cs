@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+using System.Threading;
 using Android.App;
 using Aurora;
 using Microsoft.Xna.Framework;
@@ -30,7 +34,61 @@ namespace Aurora.Tests
         readonly StringWriter mOutput = new StringWriter();
         readonly TextWriter mConsole = Console.Out;
 
-        public TestGame(bool run = true)
+        /// <summary>
+        /// MonoGame keeps to the thread that first used it, as the app's one main thread: every
+        /// game of the tests runs on this thread, which touches MonoGame before anything else.
+        /// </summary>
+        static readonly BlockingCollection<Action> sWork = StartGameThread();
+
+        static BlockingCollection<Action> StartGameThread()
+        {
+            BlockingCollection<Action> work = new BlockingCollection<Action>();
+            work.Add(() => RuntimeHelpers.RunClassConstructor(typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").TypeHandle));
+            Thread thread = new Thread(() =>
+            {
+                foreach (Action action in work.GetConsumingEnumerable())
+                {
+                    action();
+                }
+            });
+            thread.IsBackground = true;
+            thread.Start();
+            return work;
+        }
+
+        /// <summary>
+        /// Runs a test with a fresh game on the game thread; run false leaves starting the game to
+        /// the test.
+        /// </summary>
+        public static void Play(Action<TestGame> test, bool run = true)
+        {
+            ExceptionDispatchInfo failure = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                sWork.Add(() =>
+                {
+                    try
+                    {
+                        using (TestGame game = new TestGame(run))
+                        {
+                            test(game);
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        failure = ExceptionDispatchInfo.Capture(e);
+                    }
+                    done.Set();
+                });
+                done.Wait();
+            }
+            if (failure != null)
+            {
+                failure.Throw();
+            }
+        }
+
+        TestGame(bool run)
         {
             Forget();
             Console.SetOut(mOutput);
@@ -130,10 +188,12 @@ namespace Aurora.Tests
         public void Dispose()
         {
             Console.SetOut(mConsole);
-            (App ?? AuroraApp.Instance).Dispose();
-            // A game's GL context waits to be deleted by the next game loop, which would find its
-            // window closed: it goes with the window here.
-            ((List<IntPtr>)typeof(GraphicsDevice).GetField("_disposeContexts", Hidden).GetValue(null)).Clear();
+            AuroraApp app = App ?? AuroraApp.Instance;
+            // A game's GL context waits for the next game loop to delete it, after its display is
+            // gone: it is deleted here, while the display is still open.
+            Field<GraphicsDeviceManager>(app, "graphics").Dispose();
+            typeof(GraphicsDevice).GetMethod("DisposeContexts", Hidden).Invoke(null, null);
+            app.Dispose();
         }
     }
 }
