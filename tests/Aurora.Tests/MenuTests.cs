@@ -97,19 +97,17 @@ namespace Aurora.Tests
             TestGame.Play(game =>
             {
                 MessageBox2D box = game.Menu.MessageBox;
-                Vector3 green = TestGame.Field<ColorButton2D>(game.Menu, "mMenuButtonGreen").Position;
-                float x = (green.X + 1) * 400;
-                float y = (1 - green.Y) * 240;
+                ColorButton2D green = TestGame.Field<ColorButton2D>(game.Menu, "mMenuButtonGreen");
 
                 // over a second at 30 frames a second
-                game.Tap(x, y, 40);
+                game.Tap(green, 40);
                 Assert.True(box.Active);
                 Assert.Equal("More Colors...", box.Text);
                 game.Tap(box.OK);
                 Assert.False(box.Active);
                 Assert.Contains(StoreLink + "com.example.lightpainter", game.Output);
 
-                game.Tap(x, y, 40);
+                game.Tap(green, 40);
                 Assert.True(box.Active);
                 game.Tap(box.Cancel);
                 Assert.False(box.Active);
