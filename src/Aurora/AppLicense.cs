@@ -87,10 +87,9 @@ namespace Aurora
                 if (IsLite)
                     versionStr = "2";
 
-                // Values are concatenated without URL encoding, so a model or manufacturer
-                // containing spaces or '&' changes the query. The timestamp in "junk" makes each
-                // request URL distinct.
-                string msg = "?di=" + id + "&dn=" + model + "&manu=" + manu + "&extra1=" + versionStr + "&extra2=" + AssemblyVersion.ToString() + "&junk=" + DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss");
+                // Model and manufacturer are URL-encoded, so spaces or '&' in them keep the query
+                // intact. The timestamp in "junk" makes each request URL distinct.
+                string msg = "?di=" + id + "&dn=" + Uri.EscapeDataString(model) + "&manu=" + Uri.EscapeDataString(manu) + "&extra1=" + versionStr + "&extra2=" + AssemblyVersion.ToString() + "&junk=" + DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss");
                 SendHTTP (msg);
             }
             catch (Exception e) {

@@ -314,6 +314,8 @@ namespace Aurora
 
             mBackground.Draw(g, eff);
             mOK.Draw(mGraphicsDevice, eff);
+            mDiscoveryAd.Draw(mGraphicsDevice, eff);
+            mMadPixAd.Draw(mGraphicsDevice, eff);
 
             float scale = 1.2f;
 

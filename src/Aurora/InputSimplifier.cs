@@ -243,18 +243,16 @@ namespace Aurora
                         {
                             if (inputloc is TouchInputLocation)
                             {
-                                touchRemove = (TouchInputLocation)inputloc;
-
-                                if (touchRemove.mTouchID == tl.Id)
+                                if (((TouchInputLocation)inputloc).mTouchID == tl.Id)
                                 {
+                                    touchRemove = (TouchInputLocation)inputloc;
                                     touchRemove.Location = touchpos;
                                     touchRemove.InputState = InputState.Released;
                                     break;
                                 }
                             }
                         }
-                        // If no matching touch is found this removes the last touch checked, or
-                        // nothing when the list has no touches.
+                        // If no matching touch is found this removes nothing.
                         mInputLocations.Remove(touchRemove);
                     }
 

@@ -453,7 +453,9 @@ namespace Aurora
             // colour, like a normal click.
             mColorSelectScreen.RequestButton.Alpha = 1.0f;
 
-            mSimulator.mSpawnColor = mColorSelectScreen.RequestButton.Color;
+            // SetColor also records the id that is saved and gives the colour to the high-quality
+            // simulator.
+            SetColor(Array.IndexOf(new ColorButton2D[] { mMenuButtonRed, mMenuButtonGreen, mMenuButtonBlue }, mColorSelectScreen.RequestButton));
         }
 
         void mColorSelectScreen_Closed(object sender, EventArgs e)

@@ -168,7 +168,9 @@ namespace Aurora
         public void OnMousePressed(Vector3 mousepos)
         {
             mOK.OnMousePressed(mousepos);
-            mCancel.OnMousePressed(mousepos);
+            // A hidden Cancel takes no press, so its release raises no click.
+            if (mShowCancel)
+                mCancel.OnMousePressed(mousepos);
         }
 
         public void OnMouseReleased(Vector3 mousepos)

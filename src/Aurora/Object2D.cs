@@ -160,6 +160,7 @@ namespace Aurora
         public virtual void Draw(GraphicsDevice g, BasicEffect eff)
         {
             Matrix oldWorld = eff.World;
+            float oldAlpha = eff.Alpha;
             // Position is applied as a translation; the vertices stay centred on the origin.
             eff.World = Matrix.CreateTranslation(Position.X, Position.Y, Position.Z);
             eff.Texture = mBillboardTexture;
@@ -188,7 +189,7 @@ namespace Aurora
            
             g.DrawUserPrimitives<VertexPositionColorTexture>(PrimitiveType.TriangleStrip, mVPC, 0, 2);
             // Alpha and World are restored so later draws with the same effect are not affected.
-            eff.Alpha = 1.0f;
+            eff.Alpha = oldAlpha;
             eff.World = oldWorld;
         }
 

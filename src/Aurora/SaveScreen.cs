@@ -99,6 +99,9 @@ namespace Aurora {
         /// </summary>
         AutoResetEvent mWaitForWorker = new AutoResetEvent(false);
         AutoResetEvent mWaitForRender = new AutoResetEvent(false);
+        // Set by the worker before its last signal: IsBusy stays true until the completion
+        // handler has run, so Draw would otherwise release a pass that nobody takes.
+        volatile bool mRenderDone;
 
         /// <summary>
         /// Each high-quality save replaces this with a fresh worker. This first instance has
@@ -261,6 +264,7 @@ namespace Aurora {
                     mMessageBox.ShowCancel = false;
                     // While rendering, OK means abort.
                     mMessageBox.OK.Clicked += AbortClicked;
+                    mRenderDone = false;
                     renderThread.RunWorkerAsync();
 
 
@@ -315,8 +319,11 @@ namespace Aurora {
                 }
             }
 
-            mMessageBox.ShowCancel = false;
-            mMessageBox.OK.Clicked += CloseMessageBox;
+            // A box closed during the render keeps no handler on OK.
+            if (mMessageBox.Active) {
+                mMessageBox.ShowCancel = false;
+                mMessageBox.OK.Clicked += CloseMessageBox;
+            }
         }
 
         private void renderThread_ProgressChanged(object sender, ProgressChangedEventArgs e) {
@@ -479,7 +486,7 @@ namespace Aurora {
                 // This thread blocks until the worker finishes one pass, so rendering and drawing
                 // never overlap and each frame advances the render by one step. If the worker
                 // stops without setting mWaitForWorker, this wait never returns.
-                if(renderThread.IsBusy) {
+                if(renderThread.IsBusy && !mRenderDone) {
                     mWaitForRender.Set();
                     mWaitForWorker.WaitOne();
                 }
@@ -538,6 +545,7 @@ namespace Aurora {
                 // Cancellation is checked once per pass, after spawning and before drawing.
                 if (caller.CancellationPending == true) {
                     e.Cancel = true;
+                    mRenderDone = true;
                     mWaitForWorker.Set();
                     return;
                 }
@@ -561,6 +569,7 @@ namespace Aurora {
                 // The loop ends only when no particles are active and no events remain.
                 if(allInputProcessed == 0.0f && AuroraApp.InputTracker.InputManager.ActiveCount == 0) {
                     finished = true;
+                    mRenderDone = true;
                 }
                    
                 mWaitForWorker.Set();

@@ -189,7 +189,7 @@ namespace Aurora
       }
       if (!mLastReleased)
       {
-        if (!AuroraApp.Instance.Pressed || gamePadState.Buttons.A == ButtonState.Released)
+        if (!AuroraApp.Instance.Pressed && gamePadState.Buttons.A == ButtonState.Released)
         {
           mLastReleased = true;
           // A release the buy button does not take starts the fade-out.

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Text.RegularExpressions;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -121,12 +122,13 @@ namespace Aurora.Tests
         {
             TestGame.Play(game =>
             {
-                ColorButton2D red = TestGame.Field<ColorButton2D>(game.Menu, "mMenuButtonRed");
+                // green, while red is the selected colour
+                ColorButton2D green = TestGame.Field<ColorButton2D>(game.Menu, "mMenuButtonGreen");
                 ColorSelectScreen picker = game.Menu.ColorSelectScreen;
                 // what holding a colour button does past the lite check
                 picker.Active = true;
-                picker.NewColor = red.Color;
-                picker.RequestButton = red;
+                picker.NewColor = green.Color;
+                picker.RequestButton = green;
                 game.Frames(1);
 
                 ColorButton2D swatch = (ColorButton2D)TestGame.Field<List<MenuButton2D>>(picker, "mButtons")[10];
@@ -134,8 +136,15 @@ namespace Aurora.Tests
                 game.Tap(picker.OK);
 
                 Assert.False(picker.Active);
-                Assert.Equal(swatch.Color.PackedValue & 0xFFFFFF, red.Color.PackedValue & 0xFFFFFF);
-                Assert.Equal(red.Color, AuroraApp.DefaultParticleSimulator.mSpawnColor);
+                Assert.Equal(swatch.Color.PackedValue & 0xFFFFFF, green.Color.PackedValue & 0xFFFFFF);
+                Assert.Equal(green.Color, AuroraApp.DefaultParticleSimulator.mSpawnColor);
+
+                // the saved settings select the edited button again
+                MemoryStream stream = new MemoryStream();
+                game.Menu.SaveMenuToStream(stream);
+                stream.Position = 0;
+                game.Menu.LoadMenuFromStream(stream);
+                Assert.Equal(green.Color, AuroraApp.DefaultParticleSimulator.mSpawnColor);
             });
         }
 
@@ -176,6 +185,19 @@ namespace Aurora.Tests
                 InfoScreen info = TestGame.Field<InfoScreen>(advanced, "mInfo");
                 Assert.True(info.Active);
                 Assert.Equal("Aurora ( " + typeof(AuroraApp).Assembly.GetName().Version + " )", AppLicense.AssemblyInfo);
+
+                // the two store buttons are drawn where they take presses, and not between them
+                GraphicsDevice device = game.App.GraphicsDevice;
+                RenderTarget2D target = new RenderTarget2D(device, 800, 480);
+                device.SetRenderTarget(target);
+                device.Clear(Color.Black);
+                info.Draw(device, new BasicEffect(device));
+                device.SetRenderTarget(null);
+                Color[] pixels = new Color[800 * 480];
+                target.GetData(pixels);
+                int row = (int)((1 - info.DiscoveryAd.Position.Y) * 240) * 800;
+                Assert.NotEqual(pixels[row + 400], pixels[row + (int)((info.DiscoveryAd.Position.X + 1) * 400)]);
+                Assert.NotEqual(pixels[row + 400], pixels[row + (int)((info.MadPixAd.Position.X + 1) * 400)]);
 
                 game.Tap(info.DiscoveryAd);
                 game.Tap(info.MadPixAd);
