@@ -133,7 +133,7 @@ namespace Aurora
         mMenu = menu;
         // Example: a 800x480 screen gives 1.667, so a button 0.1 wide becomes about 0.167 high in
         // normalized units.
-        mRatio = (float)AuroraApp.Instance.Width / (float)AuroraApp.Instance.Height;
+        mRatio = (float)AuroraApp.Instance.Width / AuroraApp.Instance.Height;
         mText = "Menu";
 	mText2 = "";
 	mButtons = new System.Collections.Generic.List<MenuButton2D>();

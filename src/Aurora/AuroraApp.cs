@@ -571,8 +571,8 @@ namespace Aurora
                 if (touches[0].State != TouchLocationState.Invalid)
                 {
                     
-                    x = (float)touch.Position.X / GraphicsDevice.Viewport.Width;
-                    y = 1.0f - ((float)touch.Position.Y / GraphicsDevice.Viewport.Height);
+                    x = touch.Position.X / GraphicsDevice.Viewport.Width;
+                    y = 1.0f - (touch.Position.Y / GraphicsDevice.Viewport.Height);
 
                     gc = new Vector2(x, y);
                     if (touches[0].State != TouchLocationState.Released)
@@ -715,7 +715,7 @@ namespace Aurora
                 mMenuButton.Alpha = 0.7f;
             }
 
-            float pCount = (float)mParticleSimulator.ParticleManager.ActiveCount;
+            float pCount = mParticleSimulator.ParticleManager.ActiveCount;
             float multiplier = 0;
             // Scale grows with the square root of the particle count and is clamped to 1..5; 4000
             // particles give 2 times the quality.

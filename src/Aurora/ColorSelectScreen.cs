@@ -168,7 +168,7 @@ namespace Aurora {
             mActive = false;
             mGraphicsDevice = graphicsDevice;
             // The aspect ratio scales heights so buttons look square on a non-square screen.
-            mRatio = ((float)AuroraApp.Instance.Width) / ((float)AuroraApp.Instance.Height);
+            mRatio = (float)AuroraApp.Instance.Width / AuroraApp.Instance.Height;
 
             mMenuTexture = texture;
 

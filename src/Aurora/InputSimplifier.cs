@@ -225,8 +225,8 @@ namespace Aurora
 
                     // Touch pixels become 0..1 with Y flipped to point up; e.g. (400, 120) on
                     // 800x480 gives (0.5, 0.75).
-                    float xloc = (float)tl.Position.X / mScreenWidth;
-                    float yloc = 1f - (float)tl.Position.Y / mScreenHeight;
+                    float xloc = tl.Position.X / mScreenWidth;
+                    float yloc = 1f - tl.Position.Y / mScreenHeight;
                     Vector3 touchpos = new Vector3(xloc, yloc, 0);
 
                     if (tl.State == TouchLocationState.Pressed)

@@ -192,7 +192,7 @@ namespace Aurora
             mAdvancedMenu.Closed += new EventHandler(mAdvancedMenu_Closed);
 
             // Read once here, so the button heights do not follow a later change of screen size.
-            mRatio = (float)AuroraApp.Instance.Width / (float)AuroraApp.Instance.Height;
+            mRatio = (float)AuroraApp.Instance.Width / AuroraApp.Instance.Height;
 
             mButtons = new List<MenuButton2D>();
 
@@ -269,7 +269,7 @@ namespace Aurora
             mMenuButtonRed.Position = new Vector3(0f - mMenuButtonRed.Width * 2, -1f + mMenuButtonRed.Height, 0);
             mMenuButtonRed.Clicked += new EventHandler(mMenuButtonRed_Clicked);
             mMenuButtonRed.Holding += new EventHandler(mColorButton_Holding);
-            mButtons.Add((MenuButton2D)mMenuButtonRed);
+            mButtons.Add(mMenuButtonRed);
 
             mMenuButtonGreen = new ColorButton2D(mButtonSize, mButtonSize, 0, mMenuTexture);
             mMenuButtonGreen.TilesX = 4;
@@ -283,7 +283,7 @@ namespace Aurora
             mMenuButtonGreen.Position = mMenuButtonRed.Position + new Vector3(mMenuButtonGreen.Width * 2, 0, 0);
             mMenuButtonGreen.Clicked += new EventHandler(mMenuButtonGreen_Clicked);
             mMenuButtonGreen.Holding += new EventHandler(mColorButton_Holding);
-            mButtons.Add((MenuButton2D)mMenuButtonGreen);
+            mButtons.Add(mMenuButtonGreen);
 
             mMenuButtonBlue = new ColorButton2D(mButtonSize, mButtonSize, 0, mMenuTexture);
             mMenuButtonBlue.TilesX = 4;
@@ -297,7 +297,7 @@ namespace Aurora
             mMenuButtonBlue.Position = mMenuButtonGreen.Position + new Vector3(mMenuButtonBlue.Width * 2, 0, 0);
             mMenuButtonBlue.Clicked += new EventHandler(mMenuButtonBlue_Clicked);
             mMenuButtonBlue.Holding += new EventHandler(mColorButton_Holding);
-            mButtons.Add((MenuButton2D)mMenuButtonBlue);
+            mButtons.Add(mMenuButtonBlue);
 
             mMenuButtonSmall = new MenuButton2D(mButtonSize, mButtonSize, 0, mMenuTexture);
             mMenuButtonSmall.TilesX = 4;

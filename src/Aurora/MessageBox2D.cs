@@ -99,7 +99,7 @@ namespace Aurora
 
             mGraphicsDevice = graphicsDevice;
             // Width over height, e.g. 1280x720 gives about 1.78.
-            mRatio = (float)AuroraApp.Instance.Width / (float)AuroraApp.Instance.Height;
+            mRatio = (float)AuroraApp.Instance.Width / AuroraApp.Instance.Height;
 
             mSpriteBatch = new SpriteBatch(mGraphicsDevice);
             mSpriteBatchShadow = new SpriteBatch(mGraphicsDevice);

@@ -121,7 +121,7 @@ namespace Aurora {
 
 
             mGraphicsDevice = graphicsDevice;
-            mRatio = (float)(AuroraApp.Instance.Width) / (float)(AuroraApp.Instance.Height);
+            mRatio = (float)AuroraApp.Instance.Width / AuroraApp.Instance.Height;
 
             mSpriteBatch = new SpriteBatch(mGraphicsDevice);
             mSpriteBatchShadow = new SpriteBatch(mGraphicsDevice);
@@ -413,8 +413,8 @@ namespace Aurora {
         /// gives (400, 240) and (-1, 1) gives (0, 0).
         /// </summary>
         Vector2 ConvertToStringPos(Vector3 pos) {
-            Vector2 yes = new Vector2((pos.X + 1.0f) * (float)mGraphicsDevice.Viewport.Width * 0.5f,
-                (1.0f - pos.Y) * (float)mGraphicsDevice.Viewport.Height * 0.5f);
+            Vector2 yes = new Vector2((pos.X + 1.0f) * mGraphicsDevice.Viewport.Width * 0.5f,
+                (1.0f - pos.Y) * mGraphicsDevice.Viewport.Height * 0.5f);
 
             return yes;
         }
@@ -507,7 +507,7 @@ namespace Aurora {
             BackgroundWorker caller = sender as BackgroundWorker;
 
             // Holds the high-quality simulator's active particle count, not a count of inputs.
-            float allInputProcessed = (float)AuroraApp.HighQualityParticleSimulator.ParticleManager.ActiveCount;
+            float allInputProcessed = AuroraApp.HighQualityParticleSimulator.ParticleManager.ActiveCount;
 
 
 
@@ -536,7 +536,7 @@ namespace Aurora {
                             InputEvent ivT = iv;
                             AuroraApp.InputTracker.SpawnParticlesByInputEvent(ivT);
                             AuroraApp.InputTracker.InputManager.Free(ivT);
-                            allInputProcessed = (float)AuroraApp.HighQualityParticleSimulator.ParticleManager.ActiveCount;
+                            allInputProcessed = AuroraApp.HighQualityParticleSimulator.ParticleManager.ActiveCount;
                             break;
                         }
                     }
@@ -553,7 +553,7 @@ namespace Aurora {
                 float speedmulti = 0.2f;
                 AuroraApp.HighQualityParticleSimulator.Draw(desparts, speedmulti);
 
-                allInputProcessed = (float)AuroraApp.HighQualityParticleSimulator.ParticleManager.ActiveCount;
+                allInputProcessed = AuroraApp.HighQualityParticleSimulator.ParticleManager.ActiveCount;
 
 
                 // With nothing queued at the start, the percentage would divide by zero, so 100 is
@@ -563,7 +563,7 @@ namespace Aurora {
                     caller.ReportProgress(100);
                 }
                 else {
-                    caller.ReportProgress((int)((float)(Clickteams - AuroraApp.InputTracker.InputManager.ActiveCount) / (float)(Clickteams) * 100.0f));
+                    caller.ReportProgress((int)((float)(Clickteams - AuroraApp.InputTracker.InputManager.ActiveCount) / Clickteams * 100.0f));
                 }
 
                 // The loop ends only when no particles are active and no events remain.

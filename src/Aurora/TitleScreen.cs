@@ -38,7 +38,7 @@ namespace Aurora
 
       // Width over height of the app surface, used to make the buy button square on screen despite
       // normalized coordinates.
-      mRatio = (float)AuroraApp.Instance.Width / (float)AuroraApp.Instance.Height;
+      mRatio = (float)AuroraApp.Instance.Width / AuroraApp.Instance.Height;
 
       mSpriteBatch = new Microsoft.Xna.Framework.Graphics.SpriteBatch(mGraphicsDevice);
       mSpriteBatchShadow = new Microsoft.Xna.Framework.Graphics.SpriteBatch(mGraphicsDevice);
@@ -70,7 +70,7 @@ namespace Aurora
       // 1.667, so 0.1 wide becomes 0.167 high.
       mBuyButton.Height = mBuyButton.Width * mRatio;
       mBuyButton.InitBillBoard();
-      mBuyButton.Position = new Vector3((float)mBackground.Position.X - mBackground.Width / 2, (float)mBackground.Position.Y - mBackground.Height / 2 + mBuyButton.Height, 0);
+      mBuyButton.Position = new Vector3(mBackground.Position.X - mBackground.Width / 2, mBackground.Position.Y - mBackground.Height / 2 + mBuyButton.Height, 0);
     }
 
 
@@ -212,7 +212,7 @@ namespace Aurora
     {
       // Positions are set on every draw, overriding those set in the constructor.
       mBackground.Position = new Vector3(0, 0, 0);
-      mBuyButton.Position = new Vector3((float)mBackground.Position.X - mBackground.Width * 0.9f + mBuyButton.Width * 2, (float)mBackground.Position.Y - mBackground.Height * 0.9f + mBuyButton.Height * 2, 0);
+      mBuyButton.Position = new Vector3(mBackground.Position.X - mBackground.Width * 0.9f + mBuyButton.Width * 2, mBackground.Position.Y - mBackground.Height * 0.9f + mBuyButton.Height * 2, 0);
       mBackground.Draw(mGraphicsDevice, mBasicEffect);
 
 
@@ -222,7 +222,7 @@ namespace Aurora
 
       Vector2 FontPos;
       float mFontScale;
-      FontPos = new Vector2((float)mGraphicsDevice.Viewport.Width * 0.7f, (float)mGraphicsDevice.Viewport.Height * 0.9f);
+      FontPos = new Vector2(mGraphicsDevice.Viewport.Width * 0.7f, mGraphicsDevice.Viewport.Height * 0.9f);
       mFontScale = 2.2f;
 
 

@@ -147,7 +147,7 @@ namespace ParticleSystem
             // The tail uses the age before this step and the head the age after. E.g. lifetime 5,
             // age 2, msec 0.5: tail alpha 0.6 and head 0.5, so a base of 255 becomes 153 and 127.
             mAlpha = 1.0f - (mAge / mLifeTime);
-            mColor.A = (byte)(mAlpha * (float)mColor.A);
+            mColor.A = (byte)(mAlpha * mColor.A);
             mVertices[0].Color = mColor;
             mColor.A = scolor;
 
@@ -157,7 +157,7 @@ namespace ParticleSystem
             if (mAlpha < 0) 
                 mAlpha = 0;
 
-            mColor.A = (byte)(mAlpha * (float)mColor.A);
+            mColor.A = (byte)(mAlpha * mColor.A);
             mVertices[1].Color = mColor;
             mColor.A = scolor;
 
