@@ -146,7 +146,7 @@ namespace Aurora {
 
 
 
-            float greater = mButtonSize * 0.5f;
+            float offsetY = mButtonSize * 0.5f;
 
             // confirmation yes
             mOK = new MenuButton2D(mButtonSize, mButtonSize, 0, texture);
@@ -161,7 +161,7 @@ namespace Aurora {
             mOK.Height = mOK.Width * mRatio;
             mOK.InitBillBoard();
             mOK.Position = new Vector3(mBackground.Position.X + mBackground.Width * 0.75f,
-                greater + mBackground.Position.Y - mButtonSize * 4.6f, 0.0f);
+                offsetY + mBackground.Position.Y - mButtonSize * 4.6f, 0.0f);
             // Only buttons in mButtons are drawn and receive press and release events.
             mButtons.Add(mOK);
 
@@ -174,8 +174,8 @@ namespace Aurora {
             mMenuButtonHighQuality.Height = mMenuButtonHighQuality.Width * mRatio;
             mMenuButtonHighQuality.InitBillBoard();
             mMenuButtonHighQuality.Position = new Vector3(mBackground.Position.X - mBackground.Width * 0.75f,
-                greater + mBackground.Position.Y + mButtonSize * 2.0f, 0.0f);
-            mMenuButtonHighQuality.Clicked += new EventHandler(mMenuButtonSavePicture_Clicked);
+                offsetY + mBackground.Position.Y + mButtonSize * 2.0f, 0.0f);
+            mMenuButtonHighQuality.Clicked += new EventHandler(mMenuButtonHighQuality_Clicked);
 
             mMenuButtonMediumQuality = new MenuButton2D(mButtonSize, mButtonSize, 0, texture);
             mMenuButtonMediumQuality.TilesX = 4;
@@ -186,7 +186,7 @@ namespace Aurora {
             mMenuButtonMediumQuality.Height = mMenuButtonMediumQuality.Width * mRatio;
             mMenuButtonMediumQuality.InitBillBoard();
             mMenuButtonMediumQuality.Position = new Vector3(mBackground.Position.X - mBackground.Width * 0.75f,
-                greater + mBackground.Position.Y - mButtonSize * 1.3f, 0.0f);
+                offsetY + mBackground.Position.Y - mButtonSize * 1.3f, 0.0f);
             mMenuButtonMediumQuality.Clicked += new EventHandler(mMenuButtonMediumQuality_Clicked);
             mButtons.Add(mMenuButtonMediumQuality);
 
@@ -199,7 +199,7 @@ namespace Aurora {
             mMenuButtonLowQuality.Height = mMenuButtonLowQuality.Width * mRatio;
             mMenuButtonLowQuality.InitBillBoard();
             mMenuButtonLowQuality.Position = new Vector3(mBackground.Position.X - mBackground.Width * 0.75f,
-                greater + mBackground.Position.Y - mButtonSize * 4.6f, 0.0f);
+                offsetY + mBackground.Position.Y - mButtonSize * 4.6f, 0.0f);
             mMenuButtonLowQuality.Clicked += new EventHandler(mMenuButtonLowQuality_Clicked);
 
 
@@ -362,7 +362,7 @@ namespace Aurora {
             SaveImage(1);
         }
 
-        private void mMenuButtonSavePicture_Clicked(object sender, EventArgs e) {
+        private void mMenuButtonHighQuality_Clicked(object sender, EventArgs e) {
 
 
             SaveImage(2);
@@ -413,10 +413,8 @@ namespace Aurora {
         /// gives (400, 240) and (-1, 1) gives (0, 0).
         /// </summary>
         Vector2 ConvertToStringPos(Vector3 pos) {
-            Vector2 yes = new Vector2((pos.X + 1.0f) * mGraphicsDevice.Viewport.Width * 0.5f,
+            return new Vector2((pos.X + 1.0f) * mGraphicsDevice.Viewport.Width * 0.5f,
                 (1.0f - pos.Y) * mGraphicsDevice.Viewport.Height * 0.5f);
-
-            return yes;
         }
 
         /// <summary>
@@ -427,27 +425,23 @@ namespace Aurora {
         void DrawStringInternal(string text, Vector2 fontPos, int align, float scale, SpriteFont font) {
             mSpriteBatch.Begin();
 
-            Vector2 align_middle_offset = Vector2.Zero;
+            Vector2 origin = Vector2.Zero;
             Vector2 textSize = font.MeasureString(text);
             switch (align) {
                 case 1:
-                    align_middle_offset = new Vector2(textSize.X / 2.0f, textSize.Y / 2.0f);
+                    origin = new Vector2(textSize.X / 2.0f, textSize.Y / 2.0f);
                     break;
                 case 2:
-                    align_middle_offset = new Vector2(textSize.X, textSize.Y / 2.0f);
+                    origin = new Vector2(textSize.X, textSize.Y / 2.0f);
                     break;
                 default:
-                    align_middle_offset = new Vector2(0.0f, textSize.Y / 2.0f);
+                    origin = new Vector2(0.0f, textSize.Y / 2.0f);
                     break;
             }
-            Vector2 FontOrigin = font.MeasureString(text) / 2;
-
-
-            Vector2 fontPosTmp = fontPos;
-            mSpriteBatch.DrawString(font, text, fontPosTmp + new Vector2(2, 2), Color.DarkSlateGray,
-                0, align_middle_offset, scale, SpriteEffects.None, 0.5f);
-            mSpriteBatch.DrawString(font, text, fontPosTmp, Color.White,
-                0, align_middle_offset, scale, SpriteEffects.None, 0.5f);
+            mSpriteBatch.DrawString(font, text, fontPos + new Vector2(2, 2), Color.DarkSlateGray,
+                0, origin, scale, SpriteEffects.None, 0.5f);
+            mSpriteBatch.DrawString(font, text, fontPos, Color.White,
+                0, origin, scale, SpriteEffects.None, 0.5f);
     
             mSpriteBatch.End();
         }
@@ -462,25 +456,19 @@ namespace Aurora {
             }
             {
 
-                float fotScale = 1.2f;
+                float fontScale = 1.2f;
 
-                Vector2 PositionForC = new Vector2(mGraphicsDevice.Viewport.Width / 2,
+                Vector2 textPos = new Vector2(mGraphicsDevice.Viewport.Width / 2,
                     mGraphicsDevice.Viewport.Height / 4);
 
-                DrawStringInternal(mText, PositionForC, 1, fotScale, mFont);
-                fotScale = 0.6f;
+                DrawStringInternal(mText, textPos, 1, fontScale, mFont);
+                fontScale = 0.6f;
 
 
-                Vector3 lhpl = new Vector3(mBackground.Position.X - mBackground.Width * 0.750f,
-                    mBackground.Position.Y + mButtonSize * 2.0f, 0);
-                Vector3 lhppl = new Vector3(mBackground.Position.X + mBackground.Width * 0.750f,
-                    mBackground.Position.Y + mButtonSize * 2.0f, 0);
-
-
-                Vector2 poschanges = ConvertToStringPos(new Vector3(mMenuButtonMediumQuality.Position.X + mMenuButtonMediumQuality.Width * 1.5f,
+                Vector2 labelPos = ConvertToStringPos(new Vector3(mMenuButtonMediumQuality.Position.X + mMenuButtonMediumQuality.Width * 1.5f,
                      mMenuButtonMediumQuality.Position.Y, 0.0f));
 
-                DrawStringInternal("Normal Quality", poschanges, 0, fotScale, mFont);
+                DrawStringInternal("Normal Quality", labelPos, 0, fontScale, mFont);
 
 
                 // This thread blocks until the worker finishes one pass, so rendering and drawing
@@ -506,8 +494,7 @@ namespace Aurora {
         void renderThread_DoWork(object sender, DoWorkEventArgs e) {
             BackgroundWorker caller = sender as BackgroundWorker;
 
-            // Holds the high-quality simulator's active particle count, not a count of inputs.
-            float allInputProcessed = AuroraApp.HighQualityParticleSimulator.ParticleManager.ActiveCount;
+            float activeParticles = AuroraApp.HighQualityParticleSimulator.ParticleManager.ActiveCount;
 
 
 
@@ -515,17 +502,17 @@ namespace Aurora {
 
             // Spawning from queued input stops once 800 particles are active, and the remaining
             // events wait for a later pass.
-            int desparts = 800;
+            int maxParticles = 800;
 
             // The number of input events queued at the start, used as the base for progress.
-            int Clickteams = AuroraApp.InputTracker.InputManager.ActiveCount;
+            int queuedEvents = AuroraApp.InputTracker.InputManager.ActiveCount;
 
             while (!finished) {
                 mWaitForRender.WaitOne();
 
             
                 while (AuroraApp.InputTracker.InputManager.ActiveCount > 0) {
-                    if (allInputProcessed >= desparts) {
+                    if (activeParticles >= maxParticles) {
                         break;
                     }
 
@@ -533,10 +520,9 @@ namespace Aurora {
                     // left right after Free, so the next scan restarts from the beginning.
                     foreach (InputEvent iv in AuroraApp.InputTracker.InputManager.InstanceArray) {
                         if (iv.Active) {
-                            InputEvent ivT = iv;
-                            AuroraApp.InputTracker.SpawnParticlesByInputEvent(ivT);
-                            AuroraApp.InputTracker.InputManager.Free(ivT);
-                            allInputProcessed = AuroraApp.HighQualityParticleSimulator.ParticleManager.ActiveCount;
+                            AuroraApp.InputTracker.SpawnParticlesByInputEvent(iv);
+                            AuroraApp.InputTracker.InputManager.Free(iv);
+                            activeParticles = AuroraApp.HighQualityParticleSimulator.ParticleManager.ActiveCount;
                             break;
                         }
                     }
@@ -551,23 +537,23 @@ namespace Aurora {
                 }
 
                 float speedmulti = 0.2f;
-                AuroraApp.HighQualityParticleSimulator.Draw(desparts, speedmulti);
+                AuroraApp.HighQualityParticleSimulator.Draw(maxParticles, speedmulti);
 
-                allInputProcessed = AuroraApp.HighQualityParticleSimulator.ParticleManager.ActiveCount;
+                activeParticles = AuroraApp.HighQualityParticleSimulator.ParticleManager.ActiveCount;
 
 
                 // With nothing queued at the start, the percentage would divide by zero, so 100 is
                 // reported straight away. Otherwise, 10 queued with 4 left gives (10-4)/10*100 =
                 // 60.
-                if (Clickteams == 0) {
+                if (queuedEvents == 0) {
                     caller.ReportProgress(100);
                 }
                 else {
-                    caller.ReportProgress((int)((float)(Clickteams - AuroraApp.InputTracker.InputManager.ActiveCount) / Clickteams * 100.0f));
+                    caller.ReportProgress((int)((float)(queuedEvents - AuroraApp.InputTracker.InputManager.ActiveCount) / queuedEvents * 100.0f));
                 }
 
                 // The loop ends only when no particles are active and no events remain.
-                if(allInputProcessed == 0.0f && AuroraApp.InputTracker.InputManager.ActiveCount == 0) {
+                if(activeParticles == 0.0f && AuroraApp.InputTracker.InputManager.ActiveCount == 0) {
                     finished = true;
                     mRenderDone = true;
                 }
