@@ -249,18 +249,18 @@ namespace Aurora {
             }
             mButtons.Clear();
 
-            int i = 3;
-            int j = 8;
+            int rows = 3;
+            int columns = 8;
 
-            var ffs = .09f;
+            var swatchSize = .09f;
 
-            Vector3 offsetpos = new Vector3(mBackground.Position.X - (mBackground.Width * 1) + (ffs * 1.9f),
-                                                      mBackground.Position.Y + (mBackground.Height * 1) - (ffs * 2),
+            Vector3 offsetpos = new Vector3(mBackground.Position.X - (mBackground.Width * 1) + (swatchSize * 1.9f),
+                                                      mBackground.Position.Y + (mBackground.Height * 1) - (swatchSize * 2),
                                                       0);
 
-            for (int n = 0; n < i; n++) {
-                for (int m = 0; m < j; m++) {
-                    var col = new ColorButton2D(ffs, ffs, 0, mMenuTexture);
+            for (int n = 0; n < rows; n++) {
+                for (int m = 0; m < columns; m++) {
+                    var col = new ColorButton2D(swatchSize, swatchSize, 0, mMenuTexture);
                     col.TilesX = 4;
                     col.TilesY = 4;
                     col.ActiveTileX = 0;
@@ -268,20 +268,20 @@ namespace Aurora {
                     col.Alpha = 1f;
                     col.Height = col.Width * mRatio;
 
-                    int aa = 255;
+                    int alpha = 255;
 
                     // Integer division gives a hue step of 360 / 24 = 15 degrees. The index m + n
                     // * 8 runs 0 to 23, so hues run 0 to 345.
-                    col.Color = ColorFromAhsb(aa, (360 / ((j * i))) * ((m) + (n) * j), 1, .5f);
+                    col.Color = ColorFromAhsb(alpha, (360 / (columns * rows)) * (m + n * columns), 1, .5f);
 
-                    var cc = col.Color;
+                    var swatchColor = col.Color;
                     // Each channel is lightened by 25. The int Color constructor clamps to 255, so
                     // pure red (255, 0, 0) becomes (255, 25, 25).
-                    var r = cc.R + 25;
-                    var g = cc.G + 25;
-                    var b = col.Color.B + 25;
+                    var r = swatchColor.R + 25;
+                    var g = swatchColor.G + 25;
+                    var b = swatchColor.B + 25;
 
-                    col.Color = new Color(r, g, b, aa);
+                    col.Color = new Color(r, g, b, alpha);
 
                     col.InitBillBoard();
                     // Columns are two widths apart and rows 3.3 widths down. Width is the
@@ -362,8 +362,7 @@ namespace Aurora {
         private Vector2 ConvertToStringPos(Vector3 pos) {
             // Maps normalized coordinates (-1 to 1, Y up) to pixels with Y down. Example: (0, 0)
             // is the viewport centre.
-            Vector2 strpos = new Vector2((pos.X + 1) * mGraphicsDevice.Viewport.Width / 2, (1 - pos.Y) * mGraphicsDevice.Viewport.Height / 2);
-            return strpos;
+            return new Vector2((pos.X + 1) * mGraphicsDevice.Viewport.Width / 2, (1 - pos.Y) * mGraphicsDevice.Viewport.Height / 2);
         }
 
         /// <summary>
@@ -371,27 +370,26 @@ namespace Aurora {
         /// </summary>
         private void DrawStringInternal(string text, Vector2 fontPos, int align, float scale, SpriteFont font) {
             mSpriteBatch.Begin();
-            Vector2 strhelp = Vector2.Zero;
+            Vector2 origin = Vector2.Zero;
             Vector2 size = font.MeasureString(text);
 
             // Align 1 centres the text, 2 right-aligns it, and anything else left-aligns it. Text
             // is always centred vertically.
             switch (align) {
                 case 1:
-                    strhelp = new Vector2(size.X / 2, size.Y / 2);
+                    origin = new Vector2(size.X / 2, size.Y / 2);
                     break;
                 case 2:
-                    strhelp = new Vector2(size.X, size.Y / 2);
+                    origin = new Vector2(size.X, size.Y / 2);
                     break;
                 default:
-                    strhelp = new Vector2(0, size.Y / 2);
+                    origin = new Vector2(0, size.Y / 2);
                     break;
             }
 
-            Vector2 pos2d = fontPos;
             // The shadow goes first, 2 pixels offset, so the white text lands over it.
-            mSpriteBatch.DrawString(font, text, pos2d + new Vector2(2, 2), Color.DarkSlateGray, 0, strhelp, scale, SpriteEffects.None, 0.5f);
-            mSpriteBatch.DrawString(font, text, pos2d, Color.White, 0, strhelp, scale, SpriteEffects.None, 0.5f);
+            mSpriteBatch.DrawString(font, text, fontPos + new Vector2(2, 2), Color.DarkSlateGray, 0, origin, scale, SpriteEffects.None, 0.5f);
+            mSpriteBatch.DrawString(font, text, fontPos, Color.White, 0, origin, scale, SpriteEffects.None, 0.5f);
             mSpriteBatch.End();
         }
 
