@@ -261,8 +261,7 @@ namespace Aurora
         /// </summary>
         Vector2 ConvertToStringPos(Vector3 pos)
         {
-            Vector2 convert = new Vector2((pos.X + 1.0f) * mGraphicsDevice.Viewport.Width / 2, (1.0f - pos.Y) * mGraphicsDevice.Viewport.Height / 2);
-            return convert;
+            return new Vector2((pos.X + 1.0f) * mGraphicsDevice.Viewport.Width / 2, (1.0f - pos.Y) * mGraphicsDevice.Viewport.Height / 2);
         }
 
         /// <summary>
@@ -273,30 +272,28 @@ namespace Aurora
         {
             mSpriteBatch.Begin();
 
-            Vector2 align2 = Vector2.Zero;
-            Vector2 vall = font.MeasureString(text);
+            Vector2 origin = Vector2.Zero;
+            Vector2 size = font.MeasureString(text);
 
             switch (align)
             {
                 case 1:
-                    align2 = new Vector2(vall.X / 2f, vall.Y / 2f);
+                    origin = new Vector2(size.X / 2f, size.Y / 2f);
                     break;
                 case 2:
-                    align2 = new Vector2(vall.X, vall.Y / 2f);
+                    origin = new Vector2(size.X, size.Y / 2f);
                     break;
                 default:
-                    align2 = new Vector2(0f, vall.Y / 2f);
+                    origin = new Vector2(0f, size.Y / 2f);
                     break;
 
             }
 
-            Vector2 size = mFont.MeasureString(text);
-            Vector2 fontPos2 = fontPos;
 
             // Shadow is drawn first, offset 2 pixels down and right, so the white text lands on
             // top.
-            mSpriteBatch.DrawString(font, text, fontPos2 + new Vector2(2, 2), Color.DarkSlateGray, 0, align2, scale, SpriteEffects.None, 0.5f);
-            mSpriteBatch.DrawString(font, text, fontPos2, Color.White, 0, align2, scale, SpriteEffects.None, 0.5f);
+            mSpriteBatch.DrawString(font, text, fontPos + new Vector2(2, 2), Color.DarkSlateGray, 0, origin, scale, SpriteEffects.None, 0.5f);
+            mSpriteBatch.DrawString(font, text, fontPos, Color.White, 0, origin, scale, SpriteEffects.None, 0.5f);
             mSpriteBatch.End();
         }
 
