@@ -147,7 +147,7 @@ namespace Aurora
 	Texture2D gfxTex = mContent.Load<Texture2D>("additional_gfx");
 	
         // Vertical offset of the button column; all button Y positions below add it.
-        float ratio = mButtonSize;   
+        float offsetY = mButtonSize;   
         
     	mBackground = new Object2D(0.9f,0.8f,0.0f,gfxTex);
 	mBackground.TilesX = 1;
@@ -182,7 +182,7 @@ namespace Aurora
 	mMenuButtonSavePicture.InitBillBoard();
 	// Buttons sit in two columns at three quarters of the background width left and right of
 	// centre, spaced 4 button sizes apart vertically.
-	mMenuButtonSavePicture.Position = new Vector3 (mBackground.Position.X-mBackground.Width*0.75f,ratio+mBackground.Position.Y+mButtonSize*2,0.0f);
+	mMenuButtonSavePicture.Position = new Vector3 (mBackground.Position.X-mBackground.Width*0.75f,offsetY+mBackground.Position.Y+mButtonSize*2,0.0f);
 	mMenuButtonSavePicture.Clicked += mMenuButtonSavePicture_Clicked;
         mButtons.Add(mMenuButtonSavePicture);
         
@@ -194,7 +194,7 @@ namespace Aurora
 	mMenuButtonPlay.Alpha = 1.0f;
         mMenuButtonPlay.Height = mMenuButtonPlay.Width * mRatio;
 	mMenuButtonPlay.InitBillBoard();
-	mMenuButtonPlay.Position = new Vector3 (mBackground.Position.X-mBackground.Width*0.75f,ratio+mBackground.Position.Y-mButtonSize*2,0.0f);
+	mMenuButtonPlay.Position = new Vector3 (mBackground.Position.X-mBackground.Width*0.75f,offsetY+mBackground.Position.Y-mButtonSize*2,0.0f);
 	// The play button is not added to mButtons, so it is neither hit tested nor drawn in the
 	// button loop.
 	mMenuButtonPlay.Clicked += mMenuButtonPlay_Clicked;
@@ -207,7 +207,7 @@ namespace Aurora
 	mMenuButtonEmailFeedback.Alpha = 1.0f;
         mMenuButtonEmailFeedback.Height = mMenuButtonEmailFeedback.Width * mRatio;
 	mMenuButtonEmailFeedback.InitBillBoard();
-	mMenuButtonEmailFeedback.Position = new Vector3 (mBackground.Position.X-mBackground.Width*0.75f,ratio+mBackground.Position.Y-mButtonSize*6,0.0f);
+	mMenuButtonEmailFeedback.Position = new Vector3 (mBackground.Position.X-mBackground.Width*0.75f,offsetY+mBackground.Position.Y-mButtonSize*6,0.0f);
 	// Not added to mButtons, so it receives no clicks and is not drawn.
 	mMenuButtonEmailFeedback.Clicked += mMenuButtonEmailFeedback_Clicked;
 	
@@ -219,7 +219,7 @@ namespace Aurora
 	mMenuButtonBuy.Alpha = 1.0f;
         mMenuButtonBuy.Height = mMenuButtonBuy.Width * mRatio;
 	mMenuButtonBuy.InitBillBoard();
-	mMenuButtonBuy.Position = new Vector3 (mBackground.Position.X+mBackground.Width*0.75f,ratio+mBackground.Position.Y+mButtonSize*2,0.0f);
+	mMenuButtonBuy.Position = new Vector3 (mBackground.Position.X+mBackground.Width*0.75f,offsetY+mBackground.Position.Y+mButtonSize*2,0.0f);
 	mMenuButtonBuy.Clicked += mMenuButtonBuy_Clicked;
 	mButtons.Add(mMenuButtonBuy);
         
@@ -231,7 +231,7 @@ namespace Aurora
 	mMenuButtonCredits.Alpha = 1.0f;
         mMenuButtonCredits.Height = mMenuButtonCredits.Width * mRatio;
 	mMenuButtonCredits.InitBillBoard();
-	mMenuButtonCredits.Position = new Vector3 (mBackground.Position.X+mBackground.Width*0.75f,ratio+mBackground.Position.Y-mButtonSize*2,0.0f);
+	mMenuButtonCredits.Position = new Vector3 (mBackground.Position.X+mBackground.Width*0.75f,offsetY+mBackground.Position.Y-mButtonSize*2,0.0f);
 	mMenuButtonCredits.Clicked += mMenuButtonCredits_Clicked;
 	mButtons.Add(mMenuButtonCredits);
         
@@ -243,7 +243,7 @@ namespace Aurora
 	mMenuButtonReviewApp.Alpha = 1.0f;
         mMenuButtonReviewApp.Height = mMenuButtonReviewApp.Width * mRatio;
 	mMenuButtonReviewApp.InitBillBoard();
-        mMenuButtonReviewApp.Position = new Vector3(mBackground.Position.X + mBackground.Width * 0.75f, ratio + mBackground.Position.Y - mButtonSize * 6, 0.0f);
+        mMenuButtonReviewApp.Position = new Vector3(mBackground.Position.X + mBackground.Width * 0.75f, offsetY + mBackground.Position.Y - mButtonSize * 6, 0.0f);
 	// Not added to mButtons, so it receives no clicks and is not drawn.
 	mMenuButtonReviewApp.Clicked += mMenuButtonReviewApp_Clicked;
 
@@ -530,9 +530,8 @@ namespace Aurora
     {
         // Maps normalized -1..1 coordinates to pixels with Y flipped; for example (0,0) on 800x480
         // becomes (400,240).
-        Vector2 pos2 = new Vector2((pos.X + 1) * mGraphicsDevice.Viewport.Width / 2,
+        return new Vector2((pos.X + 1) * mGraphicsDevice.Viewport.Width / 2,
             (1.0f - pos.Y) * mGraphicsDevice.Viewport.Height / 2);
-        return pos2;
         
     }
 
@@ -567,13 +566,10 @@ namespace Aurora
 
 
 
-        Vector2 centerpos = mFont.MeasureString(text);
-
-        Vector2 pos = fontPos;
         // Drawn first at a 2 pixel offset in a dark colour so the white text drawn next shows a
         // shadow.
-        mSpriteBatch.DrawString(font, text, pos + new Vector2(2.0f, 2.0f), Color.DarkSlateGray, 0, offsetvec, scale, SpriteEffects.None, 0.5f);
-        mSpriteBatch.DrawString(font, text, pos, Color.White, 0, offsetvec, scale, SpriteEffects.None, 0.5f);
+        mSpriteBatch.DrawString(font, text, fontPos + new Vector2(2.0f, 2.0f), Color.DarkSlateGray, 0, offsetvec, scale, SpriteEffects.None, 0.5f);
+        mSpriteBatch.DrawString(font, text, fontPos, Color.White, 0, offsetvec, scale, SpriteEffects.None, 0.5f);
         
         mSpriteBatch.End();
 	
@@ -605,7 +601,6 @@ namespace Aurora
 	float fontSize = 1.2f;
 	
 	Vector2 pos = new Vector2(mGraphicsDevice.Viewport.Width / 2, mGraphicsDevice.Viewport.Height / 5);
-	Vector2 pos2 = new Vector2(mGraphicsDevice.Viewport.Width / 2, mGraphicsDevice.Viewport.Height / 3 + mFont.MeasureString(mText).Y);
 	
 	DrawStringInternal(mText, pos, 1, fontSize, mFont);
 	// Labels sit 1.5 button widths beside their buttons: right of left-column buttons, left
