@@ -164,7 +164,7 @@ namespace Aurora
                 RaiseClosed(null);
         }
 
-        #region Hailslist
+        #region Mouse
         public void OnMousePressed(Vector3 mousepos)
         {
             mOK.OnMousePressed(mousepos);
@@ -182,8 +182,6 @@ namespace Aurora
 
         public void Update(float msec)
         {
-            GamePadState gamePadState  = GamePad.GetState(PlayerIndex.One);
-
             // State changes
             if (mLastReleased && AuroraApp.Instance.Pressed)
             {
@@ -229,16 +227,16 @@ namespace Aurora
             Vector2 textsize2 = mFont.MeasureString(mText2);
             Vector2 origin2 = textsize2 / 2;
 
-            float   textsize    = 1.2f;
-            float   textsize2_  = 0.8f;
+            float   textScale   = 1.2f;
+            float   textScale2  = 0.8f;
 
             // The shadow copy is drawn first, offset 2 pixels, so the white text drawn next covers
             // it.
-            mSpriteBatch.DrawString(mFont, mText, textPos + new Vector2(2f, 2f), Color.DarkSlateGray, 0, origin, textsize, SpriteEffects.None, 0.5f);
-            mSpriteBatch.DrawString(mFont, mText, textPos, Color.White, 0, origin, textsize, SpriteEffects.None, 0.5f);
+            mSpriteBatch.DrawString(mFont, mText, textPos + new Vector2(2f, 2f), Color.DarkSlateGray, 0, origin, textScale, SpriteEffects.None, 0.5f);
+            mSpriteBatch.DrawString(mFont, mText, textPos, Color.White, 0, origin, textScale, SpriteEffects.None, 0.5f);
 
-            mSpriteBatch.DrawString(mFont, mText2, textPos2 + new Vector2(2f, 2f), Color.DarkSlateGray, 0, origin2, textsize2_, SpriteEffects.None, 0.5f);
-            mSpriteBatch.DrawString(mFont, mText2, textPos2, Color.White, 0, origin2, textsize2_, SpriteEffects.None, 0.5f);
+            mSpriteBatch.DrawString(mFont, mText2, textPos2 + new Vector2(2f, 2f), Color.DarkSlateGray, 0, origin2, textScale2, SpriteEffects.None, 0.5f);
+            mSpriteBatch.DrawString(mFont, mText2, textPos2, Color.White, 0, origin2, textScale2, SpriteEffects.None, 0.5f);
 
             mSpriteBatch.End();
         }
