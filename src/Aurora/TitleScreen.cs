@@ -154,20 +154,18 @@ namespace Aurora
       }
 
 
-      float mTotalTime = 1.0f;
+      float totalTime = 1.0f;
       // With a total of 1, alpha equals the elapsed count and is clamped to 1 below, so the fade
       // reaches full opacity after the first unit of time.
-      mAlpha = mMSec / mTotalTime;
+      mAlpha = mMSec / totalTime;
 
       mBackground.Alpha = (mAlpha > 1.0f) ? 1f : mAlpha;
 
 
       GamePadState gamePadState = GamePad.GetState(PlayerIndex.One);
-      GamePadState gpState = GamePad.GetState(PlayerIndex.One);
-      GamePadButtons gpBt = gpState.Buttons;
       // Back is checked before the closing test, so it still sets the exit request while the
       // screen fades out.
-      if (gpBt.Back == ButtonState.Pressed)
+      if (gamePadState.Buttons.Back == ButtonState.Pressed)
       {
         mRequestExit = true;
       }
@@ -198,9 +196,9 @@ namespace Aurora
             mClosingTitle = true;
             // Clamp the counter to the full-fade value so fading out takes the same time
             // regardless of how long the screen was shown.
-            if (mMSec > mTotalTime)
+            if (mMSec > totalTime)
             {
-              mMSec = mTotalTime;
+              mMSec = totalTime;
             }
           }
         }
@@ -220,16 +218,14 @@ namespace Aurora
 
       Vector2 FontOrigin = mFont.MeasureString(mText) / 2;
 
-      Vector2 FontPos;
-      float mFontScale;
-      FontPos = new Vector2(mGraphicsDevice.Viewport.Width * 0.7f, mGraphicsDevice.Viewport.Height * 0.9f);
-      mFontScale = 2.2f;
+      Vector2 FontPos = new Vector2(mGraphicsDevice.Viewport.Width * 0.7f, mGraphicsDevice.Viewport.Height * 0.9f);
+      float fontScale = 2.2f;
 
 
       // The text is drawn twice, offset by two pixels in dark gray first, to give it a drop
       // shadow.
-      mSpriteBatch.DrawString(mFont, mText, FontPos + new Vector2(2, 2), Color.DarkSlateGray, 0, FontOrigin, mFontScale, SpriteEffects.None, 0.5f);
-      mSpriteBatch.DrawString(mFont, mText, FontPos, Color.White, 0, FontOrigin, mFontScale, SpriteEffects.None, 0.5f);
+      mSpriteBatch.DrawString(mFont, mText, FontPos + new Vector2(2, 2), Color.DarkSlateGray, 0, FontOrigin, fontScale, SpriteEffects.None, 0.5f);
+      mSpriteBatch.DrawString(mFont, mText, FontPos, Color.White, 0, FontOrigin, fontScale, SpriteEffects.None, 0.5f);
 
       mSpriteBatch.End();
       // Restore alpha blending for later drawing after the sprite batch ends.
