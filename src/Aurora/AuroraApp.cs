@@ -164,9 +164,9 @@ namespace Aurora
             Vector2 vStart = new Vector2(0,YPos);
             Vector2 vEnd = new Vector2(1, YPos);
 
-            // 1600 scales a normalized distance into a particle count; for this full-width line, 1
-            // * 1600 gives 1600 particles.
-            float length = (vStart - vEnd).Length() * 1600;
+            // The spawn resolution (1600) scales a normalized distance into a particle count; for
+            // this full-width line, 1 * 1600 gives 1600 particles.
+            float length = (vStart - vEnd).Length() * mInputTracker.mSpawnResolution;
             float threshold = mSpawnRate * mFrameTime;
             if (length < threshold)
             {
@@ -320,8 +320,8 @@ namespace Aurora
 
 
 
-            Texture2D t = Content.Load<Texture2D>("additional_gfx");
-            mBackButtonInfo = new Animation2D(0.3f,0.3f, 0.0f, t);
+            Texture2D additionalGfx = Content.Load<Texture2D>("additional_gfx");
+            mBackButtonInfo = new Animation2D(0.3f,0.3f, 0.0f, additionalGfx);
             mBackButtonInfo.TilesX = 2;
             mBackButtonInfo.TilesY = 4;
             mBackButtonInfo.Alpha = 1f;
@@ -339,8 +339,8 @@ namespace Aurora
             mBackButtonInfo.AnimationList.Add(new AnimPair(0, 3));
             mBackButtonInfo.AnimationList.Add(new AnimPair(1, 3));
 
-            Texture2D font = Content.Load<Texture2D>("help");
-            mHelpButton = new MenuButton2D(1, 1, 0.0f, font);
+            Texture2D helpTexture = Content.Load<Texture2D>("help");
+            mHelpButton = new MenuButton2D(1, 1, 0.0f, helpTexture);
             mHelpButton.Alpha = 1f;
             mHelpButton.InitBillBoard();
             mHelpButton.Position = new Vector3(0, 0, 0);
@@ -530,7 +530,7 @@ namespace Aurora
         protected override void Update(GameTime gameTime)
         {
             // Ticks are 100 ns, so 10,000,000 ticks = 1 s; at 30 fps this gives about 0.0333.
-            mFrameTime = gameTime.ElapsedGameTime.Ticks / 10000000.0f;
+            mFrameTime = gameTime.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
 
             if (mTitle.Active)
             {
@@ -629,7 +629,7 @@ namespace Aurora
                 // mLastPos and spawns nothing.
                 if ( (mLastReleased == false) && (mMenu.MouseInGUI == false) && (mHelpActive == false))
                 {
-                    float length = (gc - mLastPos).Length() * 1600;
+                    float length = (gc - mLastPos).Length() * mInputTracker.mSpawnResolution;
                     // The minimum count grows with frame time, so a finger held still still emits;
                     // e.g. 5 * 0.033 ≈ 0.17 rounds up to one particle.
                     float threshold = mSpawnRate * mFrameTime;
@@ -695,7 +695,7 @@ namespace Aurora
         {
 
             // Recomputed here because Draw can run on a different elapsed time than Update.
-            mFrameTime = gameTime.ElapsedGameTime.Ticks / 10000000.0f;
+            mFrameTime = gameTime.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
 
             GraphicsDevice.Clear(Color.Black );
 
@@ -716,27 +716,16 @@ namespace Aurora
             }
 
             float pCount = mParticleSimulator.ParticleManager.ActiveCount;
-            float multiplier = 0;
             // Scale grows with the square root of the particle count and is clamped to 1..5; 4000
             // particles give 2 times the quality.
-            multiplier = mParticleSimulator.SimulationQuality * Math.Min(5, Math.Max(1, (float)Math.Sqrt(pCount / 1000)));
+            float multiplier = mParticleSimulator.SimulationQuality * Math.Min(5, Math.Max(1, (float)Math.Sqrt(pCount / 1000)));
 
             mParticleSimulator.Draw(600, multiplier);
 
 
+            // An empty batch still sets the device's blend, depth and sampler states for the menu
+            // drawn next.
             spriteBatch.Begin();
-
-            // If mFrameTime is 0 this shows Infinity rather than throwing, since it is float
-            // division.
-            string fps = "FPS " + (1 / mFrameTime).ToString("F3") + "  Particle# " + pCount.ToString("F0");
-
-            // Draw the string
-            var dTicks = gameTime.ElapsedGameTime.Ticks;
-            var fpsSize = mFont.MeasureString(fps) / 2.0f;
-            var bounds = GraphicsDevice.Viewport;
-
-            Vector2 FontOrigin = new Vector2(bounds.Width / 2, bounds.Height / 2);
-            Vector2 FontPos = new Vector2(fpsSize.X, bounds.Height - 10);
             spriteBatch.End();
 
             if (mMenu.Active)
