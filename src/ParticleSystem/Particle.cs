@@ -141,7 +141,7 @@ namespace ParticleSystem
 
             // The base alpha is saved and restored after each fade, so the fade applies to the
             // original alpha instead of compounding every frame.
-            byte scolor = mColor.A;
+            byte baseAlpha = mColor.A;
             mVertices[0].Position = mLastPosition;
             mVertices[1].Position = mPosition;
             // The tail uses the age before this step and the head the age after. E.g. lifetime 5,
@@ -149,7 +149,7 @@ namespace ParticleSystem
             mAlpha = 1.0f - (mAge / mLifeTime);
             mColor.A = (byte)(mAlpha * mColor.A);
             mVertices[0].Color = mColor;
-            mColor.A = scolor;
+            mColor.A = baseAlpha;
 
 
             mAge += msec;
@@ -159,7 +159,7 @@ namespace ParticleSystem
 
             mColor.A = (byte)(mAlpha * mColor.A);
             mVertices[1].Color = mColor;
-            mColor.A = scolor;
+            mColor.A = baseAlpha;
 
             // if mAge exceeds mLifeTime destory particle
             if (mAge > mLifeTime)
