@@ -98,13 +98,13 @@ namespace Aurora
         // with the current spawnresolution and spawnrate
         public float ContainingParticles(float spawnResolution)
         {
-            const float mResolutionSpawnRateFactor = 0.03f;
+            const float resolutionSpawnRateFactor = 0.03f;
 
             // Particle count grows with stroke length, for example a segment of length 0.01 at
             // resolution 1600 gives 16 particles.
             float amount = (mEnd - mStart).Length() * spawnResolution;
 
-            float spawnRate = AuroraApp.mSpawnRate * mResolutionSpawnRateFactor;
+            float spawnRate = AuroraApp.mSpawnRate * resolutionSpawnRateFactor;
 
             // A zero length tap still yields a floor of mSpawnRate times 0.03, so short strokes
             // never spawn nothing.

@@ -52,9 +52,7 @@ namespace Aurora
 
         public bool OnMousePressed(Vector3 mousepos)
         {
-             bool foundCollision = false;
-
-             foundCollision = ContainsPoint(mousepos);
+             bool foundCollision = ContainsPoint(mousepos);
 
 
             mMousePressedInside = foundCollision;
@@ -65,9 +63,7 @@ namespace Aurora
 
         public bool OnMouseReleased(Vector3 mousepos)
         {
-            bool foundCollision = false;
-
-            foundCollision = ContainsPoint(mousepos);
+            bool foundCollision = ContainsPoint(mousepos);
 
 			
             // A click needs both the press and the release inside the button. The press state is
