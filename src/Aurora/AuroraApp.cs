@@ -556,7 +556,7 @@ namespace Aurora
             float y = 1.0f - ((float)state.Y / GraphicsDevice.Viewport.Height);
 
 
-            Vector2 gc = new Vector2(x, y);
+            Vector2 pos = new Vector2(x, y);
             pressed = state.LeftButton == ButtonState.Pressed;
 
 
@@ -574,7 +574,7 @@ namespace Aurora
                     x = touch.Position.X / GraphicsDevice.Viewport.Width;
                     y = 1.0f - (touch.Position.Y / GraphicsDevice.Viewport.Height);
 
-                    gc = new Vector2(x, y);
+                    pos = new Vector2(x, y);
                     if (touches[0].State != TouchLocationState.Released)
                     {
                         pressed = true;
@@ -585,10 +585,10 @@ namespace Aurora
             {
                 // With no touch, the last position is kept so the release test below uses where
                 // the finger left.
-                gc = mLastPos;
+                pos = mLastPos;
             }
 
-            mouseNormalized = new Vector3(gc,0);
+            mouseNormalized = new Vector3(pos,0);
             // Maps 0..1 to -1..1 on both axes, e.g. 0.75 becomes 0.5, to match the button
             // coordinates.
             mouseNormalized *= 2;
@@ -629,7 +629,7 @@ namespace Aurora
                 // mLastPos and spawns nothing.
                 if ( (mLastReleased == false) && (mMenu.MouseInGUI == false) && (mHelpActive == false))
                 {
-                    float length = (gc - mLastPos).Length() * mInputTracker.mSpawnResolution;
+                    float length = (pos - mLastPos).Length() * mInputTracker.mSpawnResolution;
                     // The minimum count grows with frame time, so a finger held still still emits;
                     // e.g. 5 * 0.033 ≈ 0.17 rounds up to one particle.
                     float threshold = mSpawnRate * mFrameTime;
@@ -639,9 +639,9 @@ namespace Aurora
                     }
                     mParticleSpawn = length; 
                     int count = (int)Math.Ceiling(mParticleSpawn);
-                    Vector3 delta = new Vector3(gc, 0) - new Vector3(mLastPos, 0);
+                    Vector3 delta = new Vector3(pos, 0) - new Vector3(mLastPos, 0);
                     // Particles are spread evenly from just past the last point up to and
-                    // including gc.
+                    // including pos.
                     delta *= (1.0f / count);
                     Vector3 iter = new Vector3(mLastPos, 0);
                     while (mParticleSpawn > 0)
@@ -651,11 +651,11 @@ namespace Aurora
                         mParticleSpawn--;
                     }
                     InputEvent evt = mInputTracker.InputManager.Get();
-                    evt.Init(new Vector3(gc, 0), new Vector3(mLastPos, 0), 0, mParticleSimulator.mParticleLifeTime, mParticleSimulator.mSpawnColor);
+                    evt.Init(new Vector3(pos, 0), new Vector3(mLastPos, 0), 0, mParticleSimulator.mParticleLifeTime, mParticleSimulator.mSpawnColor);
 
 
                 }
-                mLastPos = gc;
+                mLastPos = pos;
                 mLastReleased = false;
                 if (mHelpActive)
                 {
